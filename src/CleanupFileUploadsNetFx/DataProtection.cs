@@ -82,12 +82,12 @@ namespace CleanupFileUploadsNetFx
             else if (nav.MoveToAttribute(UserEncryptedPasswordAttribute, ""))
             {
                 pass = Decrypt(nav.Value, DataProtectionScope.CurrentUser);
-                nav.Clone();
+                nav.MoveToParent();
             }
             else if (nav.MoveToAttribute(UnencryptedPasswordAttribute, ""))
             {
                 pass = nav.Value;
-                nav.Clone();
+                nav.MoveToParent();
             }
             else
             {

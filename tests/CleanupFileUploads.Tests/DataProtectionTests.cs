@@ -30,7 +30,9 @@ namespace CleanupFileUploads.Tests
         {
             var nav = new XPathDocument(new StringReader("<db " + attributes + " />")).CreateNavigator();
             nav.MoveToFirstChild();
-            return DataProtection.ReadPassword(nav);
+            var pass = DataProtection.ReadPassword(nav);
+            Assert.Equal("db", nav.Name);
+            return pass;
         }
 
         [Fact]
