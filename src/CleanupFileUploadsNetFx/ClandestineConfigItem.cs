@@ -81,10 +81,9 @@ namespace CleanupFileUploadsNetFx
             }
             public Configuration Generate()
             {
-                var config = ConfigurationManager.OpenMappedExeConfiguration(
+                return ConfigurationManager.OpenMappedExeConfiguration(
                     new ExeConfigurationFileMap { ExeConfigFilename = _tempFileName },
                     ConfigurationUserLevel.None);
-                return config;
             }
             public void Dispose()
             {
